@@ -192,6 +192,10 @@ namespace CustomBehaviorsLibrary
             //有时也可能是Panel（DataGrid）
             FrameworkElement _PARTElement = (FrameworkElement)this.FindChildNode(this.AssociatedObject, "PART_ContentHost");
             DependencyObject _Parent = System.Windows.Media.VisualTreeHelper.GetParent(_PARTElement);
+            // On a later Loaded (the TextBox re-entering the tree, e.g. its tab selected again) the
+            // content host is already wrapped together with the hint, and is left as it is.
+            if (_Parent == VisualTreeHelper.GetParent(m_Text))
+                return;
             // The content host is wrapped in a new Grid together with the hint, so both share one
             // cell and the hint draws over the text area. If the parent is neither a Decorator nor
             // a Panel, nothing is wrapped and the hint never appears.
