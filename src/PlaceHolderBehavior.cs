@@ -29,7 +29,7 @@ namespace CustomBehaviorsLibrary
             if (sender != null && sender is PlaceHolderBehavior)
             {
                 PlaceHolderBehavior behavior = (PlaceHolderBehavior)sender;
-                behavior.m_Text.Text = e.NewValue.ToString();
+                behavior.m_Text.Text = (string)e.NewValue ?? string.Empty;
             }
         }
 
