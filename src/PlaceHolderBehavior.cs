@@ -190,6 +190,9 @@ namespace CustomBehaviorsLibrary
 
             //Template的实际控件为PART_ContentHost，其父节点为Decorator
             //有时也可能是Panel（DataGrid）
+            // A TextBox that is collapsed when it loads has not been measured, so its template is
+            // applied here; without it PART_ContentHost is not found.
+            this.AssociatedObject.ApplyTemplate();
             FrameworkElement _PARTElement = (FrameworkElement)this.FindChildNode(this.AssociatedObject, "PART_ContentHost");
             DependencyObject _Parent = System.Windows.Media.VisualTreeHelper.GetParent(_PARTElement);
             // On a later Loaded (the TextBox re-entering the tree, e.g. its tab selected again) the
