@@ -194,7 +194,7 @@ namespace CustomBehaviorsLibrary
             // applied here; without it PART_ContentHost is not found.
             this.AssociatedObject.ApplyTemplate();
             FrameworkElement _PARTElement = (FrameworkElement)this.FindChildNode(this.AssociatedObject, "PART_ContentHost");
-            DependencyObject _Parent = System.Windows.Media.VisualTreeHelper.GetParent(_PARTElement);
+            DependencyObject _Parent = VisualTreeHelper.GetParent(_PARTElement);
             // On a later Loaded (the TextBox re-entering the tree, e.g. its tab selected again) the
             // content host is already wrapped together with the hint, and is left as it is.
             if (_Parent == VisualTreeHelper.GetParent(m_Text))
@@ -243,7 +243,7 @@ namespace CustomBehaviorsLibrary
             }
         }
 
-        private void AssociatedObject_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+        private void AssociatedObject_TextChanged(object sender, TextChangedEventArgs e)
         {
             // An empty Text shows the hint; any other length hides it. Hidden still keeps its
             // layout space, unlike Collapsed.
